@@ -15,11 +15,11 @@ public class PhotoBooth : MonoBehaviour
         item.body.isKinematic = true;
         item.gameObject.transform.parent = subject.transform;
 
-        // If the body is on the root, the first child of this booth's transform becomes the inner
-        // object. A booth with no children leaves inner null.
+        // If the body is on the root, the first child of the item's transform becomes the inner
+        // object. An item with no children leaves inner null.
         if (item.body.gameObject == item.gameObject)
         {
-            foreach (Transform child in transform)
+            foreach (Transform child in item.transform)
             {
                 inner = child.gameObject;
                 break;

@@ -301,9 +301,9 @@ public class TileToBricks : MonoBehaviour
         if (brickType == BrickType.Wall)
         {
             float maxXZ = Mathf.Max(scaleX, scaleY);
-            // Walls tile the texture along their longest side. Vertical tiling also uses the
-            // prefab height, and texScale is applied twice on that axis.
-            renderer.material.SetTextureScale("_MainTex", new Vector2(maxXZ, v.y * texScale) * texScale);
+            // Walls tile the texture along their longest side. Vertical tiling uses the prefab
+            // height.
+            renderer.material.SetTextureScale("_MainTex", new Vector2(maxXZ, v.y) * texScale);
         } else if (brickType == BrickType.Floor)
         {
             renderer.material.SetTextureScale("_MainTex", new Vector2(scaleX, scaleY) * texScale);
