@@ -30,13 +30,19 @@ public class Jobs : Play
         Vector3 spawn = GameObject.Find("Spawn Point").transform.position;
         Assert.Equal((spawn.x, spawn.z), (Player.position.x, Player.position.z));
         Assert.Equal("Ready...Set...Scavenge!", Text("Title"));
-        string[] quest = Text("Message").Split('\n', StringSplitOptions.RemoveEmptyEntries).Skip(1).ToArray();
-        Assert.Equal(4, quest.Distinct().Count());
-        Assert.DoesNotContain("Backpack", quest);
         Assert.Contains("sound: Ready (Dialog Panel)", Heard());
         Do("wait 250");
         string heard = Heard();
         Assert.All(new[] { 1, 2, 3, 4 }, i => Assert.Contains($"particles: Flare {i}", heard));
+        // The quest is drawn at random: twenty draws all but surely meet the backpack if it can be drawn.
+        for (int draw = 0; draw < 20; draw++)
+        {
+            Game.Start();
+            Do("click Button_Play", "wait 1");
+            string[] quest = Text("Message").Split('\n', StringSplitOptions.RemoveEmptyEntries).Skip(1).ToArray();
+            Assert.Equal(4, quest.Distinct().Count());
+            Assert.DoesNotContain("Backpack", quest);
+        }
     }
 
     [Fact]
@@ -172,9 +178,9 @@ public class Jobs : Play
         return names.Zip(times).ToArray();
     }
 
-    static void Win(int waitFrames)
+    static void Win(string[] quest, int waitFrames)
     {
-        foreach (string item in StartQuest())
+        foreach (string item in quest)
         {
             PickUp(item);
         }
@@ -186,7 +192,7 @@ public class Jobs : Play
     [Fact]
     public void ResultsRankThePlayerAmongRivalsAndKeepTheBestTime()
     {
-        Win(0);
+        Win(StartQuest(), 0);
         var board = Board();
         Assert.Contains("sound: Results Music", Heard());
         Assert.Equal(8, board.Length);
@@ -197,12 +203,10 @@ public class Jobs : Play
         string first = board.Single(r => r.name == "You").time;
         Assert.Equal(("Personal Best", first), board[7]);
 
-        Do("click Button_PlayAgain");
-        Assert.Equal("Game", Engine.sceneName);
-        Do("click Button_MainMenu", "click Button_Play", "wait 1");
+        Do("click Button_PlayAgain", "wait 1");
         Assert.Equal("Ready...Set...Scavenge!", Text("Title"));
-        Do("key escape");
-        Win(500);
+        Assert.Equal("Go!", Text("Button_EndDialog"));
+        Win(Quest(), 500);
         board = Board();
         Assert.True(string.CompareOrdinal(board.Single(r => r.name == "You").time, first) > 0);
         Assert.Equal(("Personal Best", first), board[7]);

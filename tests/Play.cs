@@ -48,6 +48,12 @@ public abstract class Play
     protected static string[] StartQuest()
     {
         Do("click Button_Play", "wait 1");
+        return Quest();
+    }
+
+    /// <summary>Reads the quest from the open dialog and closes it.</summary>
+    protected static string[] Quest()
+    {
         string[] quest = Text("Message").Split('\n', StringSplitOptions.RemoveEmptyEntries).Skip(1).ToArray();
         Do("click Button_EndDialog");
         return quest;
