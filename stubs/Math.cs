@@ -145,7 +145,8 @@ namespace UnityEngine
     public static class Random
     {
         static readonly System.Random source = new System.Random();
-        public static float value => (float)source.NextDouble();
+        /// <summary>In [0, 1], both ends included.</summary>
+        public static float value => (float)source.Next(int.MaxValue) / (int.MaxValue - 1);
         /// <summary>The max is excluded.</summary>
         public static int Range(int min, int max) => source.Next(min, max);
         /// <summary>The max is included.</summary>
