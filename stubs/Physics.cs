@@ -64,9 +64,10 @@ namespace UnityEngine
         {
             hitInfo = default;
             float nearest = maxDistance;
+            direction.Normalize();
             foreach (var c in Colliders(layerMask))
             {
-                if (Meets(c, origin, direction.normalized, out float enter) && enter >= 0 && enter <= nearest)
+                if (Meets(c, origin, direction, out float enter) && enter >= 0 && enter <= nearest)
                 {
                     nearest = enter;
                     hitInfo.transform = c.transform;

@@ -39,7 +39,7 @@ public class Jobs : Play
         {
             Game.Start();
             Do("click Button_Play", "wait 1");
-            string[] quest = Text("Message").Split('\n', StringSplitOptions.RemoveEmptyEntries).Skip(1).ToArray();
+            string[] quest = QuestItems();
             Assert.Equal(4, quest.Distinct().Count());
             Assert.DoesNotContain("Backpack", quest);
         }

@@ -51,10 +51,13 @@ public abstract class Play
         return Quest();
     }
 
+    /// <summary>The item names that the open quest dialog lists.</summary>
+    protected static string[] QuestItems() => Text("Message").Split('\n', StringSplitOptions.RemoveEmptyEntries).Skip(1).ToArray();
+
     /// <summary>Reads the quest from the open dialog and closes it.</summary>
     protected static string[] Quest()
     {
-        string[] quest = Text("Message").Split('\n', StringSplitOptions.RemoveEmptyEntries).Skip(1).ToArray();
+        string[] quest = QuestItems();
         Do("click Button_EndDialog");
         return quest;
     }
