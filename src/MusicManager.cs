@@ -53,6 +53,7 @@ public class MusicManager : MonoBehaviour
 
     private void Play(AudioClip clip) {
         currentClip = clip;
+        StopAllCoroutines();
         StartCoroutine(PlayClip());
     }
 
@@ -60,12 +61,13 @@ public class MusicManager : MonoBehaviour
         AudioSource audio = GetComponent<AudioSource>();
         audio.clip = currentClip;
 
-        // The loop replays the clip after each full length and ends on mute or deactivation.
-        // Muting mid-wait still lets one more Play happen only if the unmute arrives before the
-        // wait ends.
+        // The loop replays the clip each time it ends and ends on mute or deactivation. A new loop
+        // replaces the old one, and a clip resumed by unmuting plays on from where it paused.
         while (gameObject.activeSelf && !isMuted) {
-            audio.Play();
-            yield return new WaitForSeconds(audio.clip.length);
+            if (!audio.isPlaying) {
+                audio.Play();
+            }
+            yield return new WaitForSeconds(audio.clip.length - audio.time);
         }
     }
 }

@@ -345,9 +345,9 @@ public class PlayerController : MonoBehaviour
             // 50*2 = 100 force backwards.
             Vector3 stop = -dir * stopForce * (speed - walkSpeed);
             body.AddForce(stop);
-        } else if (!isStopped && !endJump && body.velocity.y < stepEpsilon) {
-            // At or below walk speed, horizontal velocity is zeroed every step, so only this
-            // step's added force moves the body.
+        } else if (movement == Vector3.zero && !isStopped && !endJump && body.velocity.y < stepEpsilon) {
+            // At or below walk speed with no input, horizontal velocity is zeroed, so the body
+            // stops at once.
             body.velocity = new Vector3(0, body.velocity.y, 0);
             // A final quieter step plays only if the player walked more than distStopStep since
             // the last footstep.
@@ -383,8 +383,8 @@ public class PlayerController : MonoBehaviour
 
             entity.volume = volume;
             entity.Play();
+            lastStepTime = Time.time;
         }
-        lastStepTime = Time.time;
     }
 
     void PlayJumpStart(bool isStopped) {

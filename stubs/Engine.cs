@@ -18,7 +18,7 @@ namespace UnityEngine
         /// <summary>Every component of the running scenes, in the order they were made.</summary>
         internal static readonly List<Component> all = new List<Component>();
         internal static readonly List<Object> doomed = new List<Object>();
-        static readonly List<(MonoBehaviour owner, IEnumerator routine, float resume)> routines = new();
+        internal static readonly List<(MonoBehaviour owner, IEnumerator routine, float resume)> routines = new();
         static readonly Dictionary<(Type, string), MethodInfo> messages = new();
         static (string name, Action build)[] scenes;
         static Scene activeScene;

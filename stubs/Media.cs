@@ -27,10 +27,17 @@ namespace UnityEngine
         public float volume = 1;
         public float pitch = 1;
         bool paused;
+        float startedAt = float.NegativeInfinity, pausedAt;
+
+        /// <summary>Whether the clip is sounding: started, not paused and not yet at its end.</summary>
+        public bool isPlaying => !paused && clip != null && Time.time - startedAt < clip.length;
+        /// <summary>Seconds into the clip; 0 once it has ended.</summary>
+        public float time => paused ? pausedAt : isPlaying ? Time.time - startedAt : 0;
 
         public void Play()
         {
             paused = false;
+            startedAt = Time.time;
             if (!AudioListener.pause && volume * AudioListener.volume > 0)
             {
                 Engine.Print($"sound: {clip?.name} ({name})");
@@ -39,6 +46,7 @@ namespace UnityEngine
 
         public void Pause()
         {
+            pausedAt = time;
             paused = true;
             Engine.Print($"paused: {clip?.name} ({name})");
         }
@@ -48,6 +56,7 @@ namespace UnityEngine
             if (paused)
             {
                 paused = false;
+                startedAt = Time.time - pausedAt;
                 Engine.Print($"resumed: {clip?.name} ({name})");
             }
         }

@@ -81,9 +81,9 @@ public class Jobs : Play
     {
         StartQuest();
         Vector3 start = Player.position;
-        Do("hold Vertical 1", "wait 25", "release Vertical", "hold Horizontal 1", "wait 10", "release Horizontal");
-        Assert.InRange(Player.position.z - start.z, 0.9f, 1.1f);
-        Assert.InRange(Player.position.x - start.x, 0.3f, 0.5f);
+        Do("hold Vertical 1", "wait 10", "release Vertical", "wait 5", "hold Horizontal 1", "wait 5", "release Horizontal", "wait 5");
+        Assert.InRange(Player.position.z - start.z, 1.5f, 1.8f);
+        Assert.InRange(Player.position.x - start.x, 0.7f, 1f);
         Assert.Contains("sound: Footstep", Heard());
         Do("mouse 1 0", "mouse 2 0");
         Assert.Equal(10, Player.rotation.eulerAngles.y, 3);
@@ -251,6 +251,8 @@ public class Jobs : Play
         Do("key b");
         string heard = Heard();
         Assert.Contains("resumed: Game Music", heard);
-        Assert.Contains("sound: Game Music", heard);
+        Assert.DoesNotContain("sound: Game Music", heard);
+        Do("wait 3000");
+        Assert.Single(Regex.Matches(Heard(), "sound: Game Music"));
     }
 }
