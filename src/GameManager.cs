@@ -37,7 +37,6 @@ public class GameManager : MonoBehaviour
         // The scene must have objects named "Spawn Point"; the name lookup finds them.
         Transform spawn = GameObject.Find("Spawn Point").transform;
         GameObject player = Instantiate(playerPrefab, spawn.position, spawn.rotation);
-        GameObject gameStart = GameObject.Find("Game Official");
         this.player = player.GetComponent<PlayerController>();
     }
 
@@ -129,7 +128,7 @@ public class GameManager : MonoBehaviour
         float now = Time.time;
         // The start is clamped to now, so adjusting never makes the elapsed time negative: a +100
         // adjust 30s into the quest gives 0.
-        startTime = (newStart) < now ? newStart : now;
+        startTime = newStart < now ? newStart : now;
         UpdateTime(true);
         // Adjusting also stops the timer.
         isTimer = false;

@@ -22,7 +22,7 @@ public class GameResultCreator : MonoBehaviour
     {
         public string name;
         public float time;
-    };
+    }
 
     private Transform scoreEntry;
     private Transform highScoreContainer;
@@ -52,7 +52,7 @@ public class GameResultCreator : MonoBehaviour
                 rect.anchoredPosition = new Vector2(0, -80f * i);
             }
             go.gameObject.SetActive(true);
-            go.Find("Name").GetComponent<Text>().text = highScoreList[i].name.ToString();
+            go.Find("Name").GetComponent<Text>().text = highScoreList[i].name;
             go.Find("Time").GetComponent<Text>().text = PrintTime(highScoreList[i]);
         }
     }
@@ -127,7 +127,7 @@ public class GameResultCreator : MonoBehaviour
     {
         int ms = (int)(result.time * 1000) % 1000;
         int s = (int)result.time % 60;
-        int m = (int)(result.time / (float)60);
+        int m = (int)(result.time / 60);
         return string.Format("{0:D2} : {1:D2} : {2:D3}", m, s, ms);
     }
 }

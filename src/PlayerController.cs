@@ -268,8 +268,7 @@ public class PlayerController : MonoBehaviour
             // Move using physics
             if (!isJumping) {
                 // MovePlayer runs only when grounded and not mid-jump, so there is no air control.
-                bool wasJumping = false;
-                MovePlayer(wasJumping);
+                MovePlayer(false);
             }
         } else if (transform.position.y > maxHeight) {
             // Above maxHeight a small downward impulse each physics step caps how high jumps can
