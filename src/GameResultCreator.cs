@@ -43,17 +43,17 @@ public class GameResultCreator : MonoBehaviour
         // at index 8 is never shown.
         for (int i = 0; i < 8; i++)
         {
-            Transform go = Instantiate(scoreEntry, highScoreContainer);
-            var rect = go.GetComponent<RectTransform>();
+            Transform entry = Instantiate(scoreEntry, highScoreContainer);
+            var rect = entry.GetComponent<RectTransform>();
             if (i == 8)
             {
                 rect.anchoredPosition = new Vector2(0, -80f * i + 10f);
             } else {
                 rect.anchoredPosition = new Vector2(0, -80f * i);
             }
-            go.gameObject.SetActive(true);
-            go.Find("Name").GetComponent<Text>().text = highScoreList[i].name;
-            go.Find("Time").GetComponent<Text>().text = PrintTime(highScoreList[i]);
+            entry.gameObject.SetActive(true);
+            entry.Find("Name").GetComponent<Text>().text = highScoreList[i].name;
+            entry.Find("Time").GetComponent<Text>().text = PrintTime(highScoreList[i]);
         }
     }
 

@@ -377,11 +377,11 @@ public class PlayerController : MonoBehaviour
         // forced sound also delays the next normal step.
         if (ignoreMinTime || timeDelta >= minStepTime) {
             // Feet alternate on every played step, so the two jump sounds use both feet.
-            AudioSource entity = lastStepLeft ? audioRightFoot : audioLeftFoot;
+            AudioSource foot = lastStepLeft ? audioRightFoot : audioLeftFoot;
             lastStepLeft = !lastStepLeft;
 
-            entity.volume = volume;
-            entity.Play();
+            foot.volume = volume;
+            foot.Play();
             lastStepTime = Time.time;
         }
     }

@@ -314,11 +314,11 @@ public class TileToBricks : MonoBehaviour
     {
         BoundsInt bounds = tileMap.cellBounds;
         int[,] tiles = TilesToIndices();
-        int size = tiles.GetLength(1);   // column count
-        int mid = tiles.GetLength(0);    // row count
-        for (int i = 0; i < mid; i++)
+        int h = tiles.GetLength(1);   // column count
+        int v = tiles.GetLength(0);   // row count
+        for (int i = 0; i < v; i++)
         {
-            for (int j = 0; j < size; j++)
+            for (int j = 0; j < h; j++)
             {
                 int index = tiles[i, j];
                 if (index >= 0)
