@@ -39,8 +39,8 @@ public class GameResultCreator : MonoBehaviour
         }
         highScoreList.Add(new Result { name = "Personal Best", time = GameManager.instance.bestTime });
         scoreEntry.gameObject.SetActive(false);
-        // Rows are spaced 80 units apart. Only rows 0 to 7 are drawn, so the personal-best entry
-        // at index 8 is never shown.
+        // Rows are spaced 80 units apart. The list holds the player, six rivals and the personal
+        // best, so the personal best is row 7 and the offset for row 8 never applies.
         for (int i = 0; i < 8; i++)
         {
             Transform entry = Instantiate(scoreEntry, highScoreContainer);

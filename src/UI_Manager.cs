@@ -92,7 +92,7 @@ public class UI_Manager : MonoBehaviour
             // The order matters: the canvas must exist before InitLevel looks up "Timer Panel",
             // and the player must exist before UI setup finishes.
             InitGameUI();
-               GameManager.instance.InitLevel();
+            GameManager.instance.InitLevel();
             GameManager.instance.SpawnPlayer();
             musicSource = "PlayGame";
         }
